@@ -94,8 +94,8 @@ namespace Mongod
             switch (name)
             {
                 case "listDatabases":
-                    BsonArray databases = new BsonArray(Directory.GetDirectories(dbpath).OrderBy(folder => folder, StringComparer.Ordinal).Select(folder =>
-                        new BsonDocument { { "name", Path.GetFileName(folder) }, { "sizeOnDisk", Size(Path.GetFileName(folder)) } }));
+                    BsonArray databases = new BsonArray(Directory.GetDirectories(dbpath).Select(Path.GetFileName).OrderBy(database => database, StringComparer.Ordinal).Select(database =>
+                        new BsonDocument { { "name", database }, { "sizeOnDisk", Size(database) } }));
                     return new BsonDocument { { "databases", databases }, { "totalSize", databases.Sum(d => d["sizeOnDisk"].ToInt64()) }, { "ok", 1 } };
                 case "serverStatus":
                     return new BsonDocument
@@ -118,8 +118,9 @@ namespace Mongod
                         { "ok", 1 }
                     };
                 case "collstats":
-                    string ns = db + "." + command[0].AsString;
-                    FileInfo file = new FileInfo(Path.Combine(dbpath, db, command[0].AsString + ".json"));
+                    string collectionName = command[0].AsString;
+                    string ns = db + "." + collectionName;
+                    FileInfo file = new FileInfo(Path.Combine(dbpath, db, collectionName + ".json"));
                     if (!file.Exists)
                     {
                         return Error("ns not found");
@@ -127,7 +128,7 @@ namespace Mongod
                     return new BsonDocument
                     {
                         { "ns", ns },
-                        { "count", Read(db, command[0].AsString).Count },
+                        { "count", Read(db, collectionName).Count },
                         { "size", file.Length },
                         { "nindexes", Read(db, "system.indexes").Count(index => index["ns"] == ns) },
                         { "ok", 1 }
