@@ -36,6 +36,8 @@ namespace MongodbManagementStudio
             BackgroundWorker worker = new BackgroundWorker();
             worker.DoWork += new DoWorkEventHandler(load_DoWork);
             worker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(load_RunWorkerCompleted);
+            // The server list is shared, so a refresh waits until this load has finished.
+            listrefresh.Enabled = false;
             worker.RunWorkerAsync();
         }
 
@@ -43,6 +45,11 @@ namespace MongodbManagementStudio
         {
             // BackgroundWorker raises this on the UI thread that started it, so the tree is
             // changed directly. It is rebuilt from scratch each time.
+            listrefresh.Enabled = true;
+            if (e.Error != null)
+            {
+                error.Items.Insert(0, e.Error.Message);
+            }
             list.Nodes.Clear();
             list.Nodes.AddRange(servers.Select(server =>
                 new TreeNode()
@@ -210,9 +217,8 @@ namespace MongodbManagementStudio
 
             foreach (Thread thread in ts)
             {
-                // Each Join waits at most one second, so with 5 servers DoWork returns after at
-                // most about 5 seconds even if some connections hang.
-                thread.Join(1000);
+                // Every server's listing is finished before the tree is drawn from it.
+                thread.Join();
             }
         }
 

@@ -80,8 +80,10 @@ namespace MongodbManagementStudio.Tests
         [Fact]
         public void LoadFillsServerDatabasesCollectionsAndIndexes()
         {
-            Start(port);
+            int slow = SlowPort();
+            Start(port, slow);
             Assert.Equal(Color.Black, On(() => Node(server).ForeColor));
+            Assert.NotNull(On(() => Node("127.0.0.1:" + slow, "Databases", "shop", "Tables", "orders")));
             Assert.NotNull(On(() => Node(server, "Databases", "shop", "Tables", "customers", "Indexes", "email_1")));
             Assert.NotNull(On(() => Node(server, "Databases", "shop", "Tables", "orders", "Indexes", "_id_")));
         }
@@ -103,6 +105,15 @@ namespace MongodbManagementStudio.Tests
             Write("invoices", "{ _id : 1 }");
             Click("listrefresh");
             WaitFor(() => On(() => Node(server, "Databases", "shop", "Tables", "invoices") != null));
+            int slow = SlowPort();
+            File.WriteAllText(serversXml, ServersXml(slow));
+            Click("listrefresh");
+            Click("listrefresh");
+            WaitFor(() => On(() => Node("127.0.0.1:" + slow) != null));
+            Assert.NotNull(On(() => Node("127.0.0.1:" + slow, "Databases", "shop", "Tables", "invoices")));
+            File.WriteAllText(serversXml, "<Servers><Server IP=\"127.0.0.1\" /></Servers>");
+            Click("listrefresh");
+            WaitFor(() => Errors() != "");
         }
 
         [Fact]
@@ -187,10 +198,51 @@ namespace MongodbManagementStudio.Tests
         /// </summary>
         void Start(params int[] ports)
         {
-            File.WriteAllText(serversXml, "<Servers>" + string.Concat(ports.Select(p => "<Server IP=\"127.0.0.1\" Port=\"" + p + "\" />")) + "</Servers>");
+            File.WriteAllText(serversXml, ServersXml(ports));
             mains.Add(typeof(Form1).Assembly.EntryPoint);
             WaitFor(() => (form = Application.OpenForms.OfType<Form1>().FirstOrDefault(f => !f.IsDisposed && f.IsHandleCreated)) != null);
             WaitFor(() => On(() => Tree("list").Nodes.Count == ports.Length));
+        }
+
+        static string ServersXml(params int[] ports)
+        {
+            return "<Servers>" + string.Concat(ports.Select(p => "<Server IP=\"127.0.0.1\" Port=\"" + p + "\" />")) + "</Servers>";
+        }
+
+        /// <summary>
+        /// A port that hands each connection on to the stand-in server after a pause of more than a
+        /// second.
+        /// </summary>
+        int SlowPort()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            new Thread(() =>
+            {
+                while (true)
+                {
+                    TcpClient client = listener.AcceptTcpClient();
+                    Thread.Sleep(1500);
+                    TcpClient onward = new TcpClient("127.0.0.1", port);
+                    Pipe(client, onward);
+                    Pipe(onward, client);
+                }
+            }) { IsBackground = true }.Start();
+            return ((IPEndPoint)listener.LocalEndpoint).Port;
+        }
+
+        static void Pipe(TcpClient from, TcpClient to)
+        {
+            new Thread(() =>
+            {
+                try
+                {
+                    from.GetStream().CopyTo(to.GetStream());
+                }
+                catch (IOException)
+                {
+                }
+            }) { IsBackground = true }.Start();
         }
 
         void RightClickThenMenu(int item, params string[] path)
