@@ -304,17 +304,17 @@ namespace MongodbManagementStudio
             {
                 if (doc[key] is Document)
                 {
-                    node.Nodes.Add(new TreeNode()
+                    int index = node.Nodes.Add(new TreeNode()
                     {
                         Name = key,
                         Text = key
                     });
-                    TreeNode node1 = node.Nodes.Find(key, false)[0];
+                    TreeNode node1 = node.Nodes[index];
                     BindDocumentToNode(doc[key] as Document, node1);
                 }
                 else
                 {
-                    node.Nodes.Add(new TreeNode(string.Format("{0} : {1}", key, doc[key].ToString())));
+                    node.Nodes.Add(new TreeNode(string.Format("{0} : {1}", key, doc[key])));
                 }
             }
         }
@@ -387,7 +387,7 @@ namespace MongodbManagementStudio
                     {
                         mongo.Connect();
                         Database db = mongo.GetDatabase(t.DB.Name);
-                        Document doc = db.GetCollection(t.Name).FindOne(new Document());
+                        Document doc = db.GetCollection(t.Name).FindOne(new Document()) ?? new Document();
                         BindDocumentToTreeView(node.Text, doc, info);
                     }
                 }

@@ -49,7 +49,7 @@ namespace MongodbManagementStudio.Tests
         {
             server = "127.0.0.1:" + port;
             Directory.CreateDirectory(Path.Combine(dbpath, "shop"));
-            Write("customers", "{ _id : 1, email : 'a@x' }", "{ _id : 2, email : 'b@x' }");
+            Write("customers", "{ _id : 1, phone : null, email : 'a@x' }", "{ _id : 2, email : 'b@x' }");
             Write("orders", Enumerable.Range(1, 11).Select(i => "{ _id : " + i + " }").ToArray());
             Write("system.indexes", "{ name : '_id_', ns : 'shop.customers' }", "{ name : 'email_1', ns : 'shop.customers', unique : true }", "{ name : '_id_', ns : 'shop.orders' }");
             new Thread(() => Mongod.Program.Main(new[] { "--port", port.ToString(), "--dbpath", dbpath })) { IsBackground = true }.Start();
@@ -178,9 +178,14 @@ namespace MongodbManagementStudio.Tests
         [Fact]
         public void ViewLatestOneRecordShowsTheFirstRecord()
         {
+            Write("empty");
             Start(port);
             RightClickThenMenu(0, server, "Databases", "shop", "Tables", "orders");
             WaitFor(() => Info() == "orders\n_id : 1");
+            RightClickThenMenu(0, server, "Databases", "shop", "Tables", "customers");
+            WaitFor(() => Info() == "customers\n_id : 1\nphone : \nemail : a@x");
+            RightClickThenMenu(0, server, "Databases", "shop", "Tables", "empty");
+            WaitFor(() => On(() => Tree("info").SelectedNode != null && Tree("info").SelectedNode.Text == "empty"));
         }
 
         [Fact]
