@@ -120,7 +120,7 @@ namespace Mongod
                 case "collstats":
                     string collectionName = command[0].AsString;
                     string ns = db + "." + collectionName;
-                    FileInfo file = new FileInfo(Path.Combine(dbpath, db, collectionName + ".json"));
+                    FileInfo file = new FileInfo(PathOf(db, collectionName));
                     if (!file.Exists)
                     {
                         return Error("ns not found");
@@ -156,10 +156,18 @@ namespace Mongod
 
         static List<BsonDocument> Read(string db, string collection)
         {
-            string file = Path.Combine(dbpath, db, collection + ".json");
+            string file = PathOf(db, collection);
             return File.Exists(file)
                 ? File.ReadAllLines(file).Where(line => line.Trim().Length > 0).Select(BsonDocument.Parse).ToList()
                 : new List<BsonDocument>();
+        }
+
+        /// <summary>
+        /// The file that holds a collection.
+        /// </summary>
+        static string PathOf(string db, string collection)
+        {
+            return Path.Combine(dbpath, db, collection + ".json");
         }
 
         /// <summary>
@@ -167,7 +175,7 @@ namespace Mongod
         /// </summary>
         static long Size(string db)
         {
-            return Collections(db).Sum(collection => new FileInfo(Path.Combine(dbpath, db, collection + ".json")).Length);
+            return Collections(db).Sum(collection => new FileInfo(PathOf(db, collection)).Length);
         }
     }
 }
