@@ -132,15 +132,15 @@ namespace MongodbManagementStudio
                                 }));
             #endregion
 
-            Thread[] ts = new Thread[servers.Count];
+            Thread[] threads = new Thread[servers.Count];
             for (int i = 0; i < servers.Count; i++)
             {
-                ts[i] = new Thread((obj) =>
+                threads[i] = new Thread((serverIndex) =>
                 {
                     // The index is passed through Start(i) rather than captured, because a
                     // for-loop variable is shared by every lambda and would already have moved on
                     // when the thread runs.
-                    Server server = servers[(int)obj];
+                    Server server = servers[(int)serverIndex];
                     // With IP "db1" and Port "27017" this gives "Server=db1:27017".
                     using (Mongo mongo = new Mongo(string.Format(connStringTemplate, server.IP, server.Port)))
                     {
@@ -151,10 +151,10 @@ namespace MongodbManagementStudio
                             // listing goes to the catch, which sets it back to false.
                             server.IsOK = true;
                             Database db = mongo.GetDatabase("admin");
-                            Document doc1 = db.SendCommand(new Document().Append("listDatabases", 1));
-                            server.TotalSize = Convert.ToInt64(doc1["totalSize"]);
+                            Document dbList = db.SendCommand(new Document().Append("listDatabases", 1));
+                            server.TotalSize = Convert.ToInt64(dbList["totalSize"]);
 
-                            var dbs = doc1["databases"] as List<Document>;
+                            var dbs = dbList["databases"] as List<Document>;
                             server.DBs.AddRange(dbs.Select(d => new MongodbManagementStudio.DB()
                                                             {
                                                                 Name = d["name"].ToString(),
@@ -165,12 +165,12 @@ namespace MongodbManagementStudio
 
                             server.DBs.ForEach(d =>
                             {
-                                Database db2 = mongo.GetDatabase(d.Name);
-                                IMongoCollection col = db2.GetCollection("system.namespaces");
+                                Database database = mongo.GetDatabase(d.Name);
+                                IMongoCollection col = database.GetCollection("system.namespaces");
                                 col.Find(new Document());
                                 // Namespaces containing '$' are index entries, not collections, so
                                 // they are left out.
-                                d.Tables.AddRange(from t in db2.GetCollectionNames()
+                                d.Tables.AddRange(from t in database.GetCollectionNames()
                                                   where !t.Contains("$")
                                                   select new MongodbManagementStudio.Table()
                                                   {
@@ -189,13 +189,13 @@ namespace MongodbManagementStudio
                                 {
                                     // system.indexes is keyed by the full namespace, which is why
                                     // Table keeps Namespace next to the short Name.
-                                    ICursor c1 = db2["system.indexes"].Find(new Document().Append("ns", t.Namespace));
-                                    foreach (Document doc2 in c1.Documents)
+                                    ICursor cursor = database["system.indexes"].Find(new Document().Append("ns", t.Namespace));
+                                    foreach (Document indexDoc in cursor.Documents)
                                     {
                                         t.Indexes.Add(new Index()
                                         {
-                                            Name = doc2["name"].ToString(),
-                                            Unique = Convert.ToBoolean(doc2["unique"]),
+                                            Name = indexDoc["name"].ToString(),
+                                            Unique = Convert.ToBoolean(indexDoc["unique"]),
                                             Table = t
                                         });
                                     }
@@ -212,10 +212,10 @@ namespace MongodbManagementStudio
                         }
                     }
                 });
-                ts[i].Start(i);
+                threads[i].Start(i);
             }
 
-            foreach (Thread thread in ts)
+            foreach (Thread thread in threads)
             {
                 // Every server's listing is finished before the tree is drawn from it.
                 thread.Join();
@@ -253,8 +253,8 @@ namespace MongodbManagementStudio
                         using (Mongo mongo = new Mongo(string.Format(connStringTemplate, db.Server.IP, db.Server.Port)))
                         {
                             mongo.Connect();
-                            Database db1 = mongo.GetDatabase(db.Name);
-                            Document doc = db1.SendCommand(new Document().Append("dbstats", 1));
+                            Database database = mongo.GetDatabase(db.Name);
+                            Document doc = database.SendCommand(new Document().Append("dbstats", 1));
                             BindDocumentToTreeView(node.Text + " " + Resources.DETAIL, doc, info);
                         }
                     }
@@ -412,15 +412,15 @@ namespace MongodbManagementStudio
                     {
                         mongo.Connect();
                         Database db = mongo.GetDatabase(t.DB.Name);
-                        var count = db.GetCollection(t.Name).Find(new Document()).Limit(10);
-                        var list = count.Documents.ToList();
+                        var cursor = db.GetCollection(t.Name).Find(new Document()).Limit(10);
+                        var records = cursor.Documents.ToList();
                         Document doc = new Document();
-                        for (int i = 0; i < list.Count; i++)
+                        for (int i = 0; i < records.Count; i++)
                         {
                             // Keys "0", "1" and so on make each record its own numbered branch. A
                             // collection with fewer than 10 records gives fewer branches, and an
                             // empty one gives only the title node.
-                            doc.Add(i.ToString(), list[i]);
+                            doc.Add(i.ToString(), records[i]);
                         }
                         BindDocumentToTreeView(node.Text, doc, info);
                     }
