@@ -155,7 +155,7 @@ namespace MongodbManagementStudio
                             server.TotalSize = Convert.ToInt64(dbList["totalSize"]);
 
                             var dbs = dbList["databases"] as List<Document>;
-                            server.DBs.AddRange(dbs.Select(d => new MongodbManagementStudio.DB()
+                            server.DBs.AddRange(dbs.Select(d => new DB()
                                                             {
                                                                 Name = d["name"].ToString(),
                                                                 Size = Convert.ToInt64(d["sizeOnDisk"]),
@@ -172,7 +172,7 @@ namespace MongodbManagementStudio
                                 // they are left out.
                                 d.Tables.AddRange(from t in database.GetCollectionNames()
                                                   where !t.Contains("$")
-                                                  select new MongodbManagementStudio.Table()
+                                                  select new Table()
                                                   {
                                                       // GetCollectionNames gives full namespaces.
                                                       // "shop.orders.archive" becomes Name
@@ -247,9 +247,9 @@ namespace MongodbManagementStudio
                             BindDocumentToTreeView(node.Text + " " + Resources.DETAIL, doc, info);
                         }
                     }
-                    if (node.Tag is MongodbManagementStudio.DB)
+                    if (node.Tag is DB)
                     {
-                        MongodbManagementStudio.DB db = node.Tag as MongodbManagementStudio.DB;
+                        DB db = node.Tag as DB;
                         using (Mongo mongo = new Mongo(string.Format(connStringTemplate, db.Server.IP, db.Server.Port)))
                         {
                             mongo.Connect();
@@ -309,8 +309,7 @@ namespace MongodbManagementStudio
                         Name = key,
                         Text = key
                     });
-                    TreeNode node1 = node.Nodes[index];
-                    BindDocumentToNode(doc[key] as Document, node1);
+                    BindDocumentToNode(doc[key] as Document, node.Nodes[index]);
                 }
                 else
                 {
@@ -355,8 +354,7 @@ namespace MongodbManagementStudio
         {
             if (e.Button == MouseButtons.Right)
             {
-                Point p = new Point(e.X, e.Y);
-                TreeNode node = list.GetNodeAt(p);
+                TreeNode node = list.GetNodeAt(e.Location);
                 // A right click also selects the node, which raises AfterSelect and loads its
                 // statistics.
                 list.SelectedNode = node;
