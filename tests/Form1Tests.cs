@@ -18,7 +18,7 @@ namespace MongodbManagementStudio.Tests
     /// does with servers.xml where Form1 reads it, drives the window's own controls and reads what
     /// its trees and error list show.
     /// </summary>
-    public class JobTests : IDisposable
+    public class Form1Tests : IDisposable
     {
         /// <summary>
         /// Mono's WinForms marshals to the first thread that ran a message loop, so each test runs
@@ -32,7 +32,7 @@ namespace MongodbManagementStudio.Tests
         readonly string server;
         Form1 form;
 
-        static JobTests()
+        static Form1Tests()
         {
             Thread ui = new Thread(() =>
             {
@@ -45,7 +45,7 @@ namespace MongodbManagementStudio.Tests
             ui.Start();
         }
 
-        public JobTests()
+        public Form1Tests()
         {
             server = "127.0.0.1:" + port;
             Directory.CreateDirectory(Path.Combine(dbpath, "shop"));
